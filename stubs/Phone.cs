@@ -11,6 +11,7 @@ namespace Stubs
     {
         public static JObject Profile = new JObject();
         public static string DataDir;
+        public static string ProfileDir;
         public static readonly string AppDir = AppContext.BaseDirectory;
         public static Action<string> Output = Console.WriteLine;
         public static event Action Resetting;
@@ -20,6 +21,7 @@ namespace Stubs
         public static void Reset(string profileFile = null, string dataDir = null)
         {
             profileFile = profileFile ?? Path.Combine(AppDir, "device.json");
+            ProfileDir = Path.GetDirectoryName(Path.GetFullPath(profileFile));
             Profile = File.Exists(profileFile) ? JObject.Parse(File.ReadAllText(profileFile)) : new JObject();
             DataDir = Path.GetFullPath(dataDir ?? Directory.CreateTempSubdirectory("phone").FullName);
             lock (queue) queue.Clear();
@@ -27,6 +29,9 @@ namespace Stubs
         }
 
         public static T Get<T>(string key, T fallback = default) => Profile.SelectToken(key) is JToken t && t.Type != JTokenType.Null ? t.ToObject<T>() : fallback;
+
+        /// <summary>A file the profile names (an image the gallery or the camera gives), relative to the profile's folder; null when not named.</summary>
+        public static string ProfileFile(string key) => Get<string>(key) is string name ? Path.Combine(ProfileDir, name) : null;
 
         public static string Storage(params string[] parts)
         {

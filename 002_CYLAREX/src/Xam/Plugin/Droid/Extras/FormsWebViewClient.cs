@@ -95,7 +95,7 @@ namespace Xam.Plugin.Droid.Extras
                 Renderer.InjectJS(WebViewControlDelegate.GenerateFunctionScript(f));
             }
 
-            Element.InvokeEvent(WebViewEventType.Loaded, new global::WebView.Plugin.Abstractions.Events.Inbound.ContentLoadedDelegate(Element, url));
+            Element.InvokeEvent(WebViewEventType.Loaded, new ContentLoadedDelegate(Element, url));
             base.OnPageFinished(view, url);
         }
     }
