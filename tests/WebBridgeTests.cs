@@ -30,6 +30,7 @@ namespace CYLAREX.Tests
         {
             Phone.Reset();
             Phone.Output = lines.Add;
+            _ = typeof(Xam.Plugin.Droid.FormsWebViewRenderer).Assembly;
             Element = new FormsWebView { Source = "file:///android_asset/index.html" };
             Element.RegisterLocalCallback("scanned", data => lines.Add("callback: " + data));
             Android.App.Activity.Start(new Android.Content.Intent(Android.App.Application.Context, typeof(PageActivity)));

@@ -103,7 +103,7 @@ namespace CYLAREX
             {
                 if (__RKey == null)
                 {
-                    byte[] RKeyBin = WinRTCrypto.CryptographicBuffer.DecodeFromBase64String("RSA_PRIVATE_KEY_BASE64_PLACEHOLDER");
+                    byte[] RKeyBin = WinRTCrypto.CryptographicBuffer.DecodeFromBase64String("MIIEogIBAAKCAQEA9HFmS4XReLA9z3WxhN72u3WO4a0wZxMZa1qwlRAHW/X++1sTmhZ0qHY2d1U+ozAB5befrWY2fbyHjX7ooiPDBj7KsM4pWkNHHY1q3C9IEU3zXtOGrQXWksBZlE6KdJPwg3w3f51/YHM4Ks9FOvFfY6iZ3Ma2S+wFK5cQ38L6SqTuZoHA5STHlursbN9fAZPs6cDbRbebADPe8Ys+tX71csihvCPj7rN9EfCGpxGQkOsIk2S7uzSWV3VMBoEn0N2rQVeF2QW2mqcOcaGC0U4fk9Ozr3EDCTYjDEoImVBBqL7f4xVeguNBZG14ytaAb/8Bm85qDfzRkU1tyQ1874QyKwIDAQABAoIBAGa0BJ5jpay3I+k4EnN4uKLvlC5WtXkBSdNUwc+Hcggd1dmnHRfHKpGjRWQjIVOwNoPdgE37HZb7sNpvAXAqZWUI2eGqZS6DCOyuP8EubnGy1je32SR2SP7UqW6KB1tO0yVzed/4/Q05q9Y0yuomgwUc0DS2Gt7QViXH7XOOeNoGGtpmPCCEBWJR6USWCC5qrnmolFGG9WYgdgANnYW1LWCJszesLRcx6flmqRo1UCGixMZKmnhQP87uwAfCSHhBxcxRYbEZFqP/PvOETTcdJK/SQqGXA6qL0pAQmemjC9kcltXrKalBA8QZEbZaLda/H80+NOzeizpYPMB1mePWEhkCgYEA/Ii7qt1GIftvBGjhNPkxIr0t0YC86OFu2NoPL1xV+pNdgxYuHwY+eZN67plZGlHcwrXLNZ+cjnXbNlnBL+E9xuslrY01iisE6pEgcYnqVr4BB+U8Uk5Do8JvvVjqWb7yLrRHPM1mEgjC5DS/reXGZ6X0Eyq8pi13g+UnsViboykCgYEA98w9F9wk5YpPPgXi+05aOAVNjnwCLQzXa+sAaaEajzSua0HqQJVxfj2S3taUjtsuxY+Ciy4clAh+56w3jzopZ5jIj1eSRqcvPOb8jc4LpTMoKuMaIX59BwlNLtUxl2FjfJuTllBVxRFr2s7Ujj6D5xl74SFLifc1b4i3weqcSTMCgYBHyntHdMZGTNtfro0vaRQd4xgOcgHCVqwTe9JLTX2n0ZMI/Bo6eaTzHQkaoX+iKtmOhO3zHZ/9I+Ygyl1QRkEwtpKshvNMhzRLltxZSrLS3Asg+nsujs9N062+b3OX9d+VhWynDWFSCSmWhKRlRGgl+RitBj5BI7XRSikBksYUGQKBgDJUUkhJV1kj2WpwiaSfSmW8df8toseBpzNtHL1Xkmxpt89jKPALKm0Ilo8aKDxHul04A7y/FeDfRN9LNFGr74LyHjI3CCe/hzGofL1UjzrzhAIJ9GG/LifCtOGBPbxQdIN3meda08DeA/kCL1vgyKukmmukdpJEGp9XtnL1ct7PAoGAbKEzCxL33JXK7ZpSWtLpx3FvQlZYkQzXOLWDPy1Fd7rviXnPxIWgIG+AdHixSI5rXtCJ81BZW6b5pJt/d9g3zV8jVOBMpM8XQeJchLtNDaE5u9eWFkInFJUkzIf3vHfspwdYmTQO1DFzyqHg3SCIFNv4ScWLIzmnjKQO923AhJ8=");
                     var asym = WinRTCrypto.AsymmetricKeyAlgorithmProvider.OpenAlgorithm(AsymmetricAlgorithm.RsaOaepSha1);
                     __RKey = asym.ImportKeyPair(RKeyBin, CryptographicPrivateKeyBlobType.Pkcs1RsaPrivateKey);
                 }
@@ -457,7 +457,7 @@ namespace CYLAREX
                     break;
                 case "resizeImage":
                     var im = Convert.FromBase64String(args[0].ToString());
-                    var getRe = _ImagePicker.ResizeCustomImage(im, int.Parse(args[1].ToString()), int.Parse(args[1].ToString()));
+                    var getRe = _ImagePicker.ResizeCustomImage(im, int.Parse(args[1].ToString()), int.Parse(args[2].ToString()));
                     var returnRe = String.Format("data:image/png;base64,{0}", Convert.ToBase64String(getRe));
                     _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", returnRe));
                     break;
@@ -484,9 +484,11 @@ namespace CYLAREX
                     }
                     break;
                 case "removeSecureStorage":
+                    _ISecureStorage.RemoveValue(args[0].ToString());
                     _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success"));
                     break;
                 case "removeAllSecureStorage":
+                    _ISecureStorage.RemoveAll();
                     _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success"));
                     break;
                 case "GetAuthority_Android":

@@ -67,7 +67,7 @@ namespace Android.App
         public virtual void OnCreate() { }
     }
 
-    public class Service : Context { }
+    public partial class Service : Context { }
 
     /// <summary>An activity of the app; the stand-in keeps the started ones as a stack, the top one resumed.</summary>
     public class Activity : Context

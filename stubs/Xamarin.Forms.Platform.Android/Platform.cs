@@ -128,6 +128,7 @@ namespace Xamarin.Forms.Platform.Android
 
         void Show(global::Android.Views.ViewGroup root, Element element)
         {
+            if (element is IVisualElementController controller) controller.IsPlatformEnabled = true;
             if (element is VisualElement visual && Registrar.Registered.GetHandlerType(element.GetType()) != null
                 && Registrar.Registered.GetHandler<IRegisterable>(element.GetType(), this) is IVisualElementRenderer renderer)
             {

@@ -22,6 +22,7 @@ using CYLAREX;
 using ZXing;
 using ZXing.Common;
 using ZXing.Mobile;
+[assembly: Xamarin.Forms.Dependency(typeof(CYLAREX.Droid.ImagePicker_Android))]
 namespace CYLAREX.Droid
 {
     /// <summary>
