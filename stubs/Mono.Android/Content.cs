@@ -118,7 +118,7 @@ namespace Android.Content
         internal static string PathOf(Android.Net.Uri uri) => uri.Scheme == "file" ? uri.Path
             : content.TryGetValue(uri.ToString(), out var path) ? path : throw new FileNotFoundException("No content provider: " + uri);
 
-        public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(PathOf(uri));
+        public Stream OpenInputStream(Android.Net.Uri uri) => new MemoryStream(File.ReadAllBytes(PathOf(uri)));
 
         public Stream OpenOutputStream(Android.Net.Uri uri) => File.Create(PathOf(uri));
 
