@@ -1,0 +1,38 @@
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace CYLAREX.Tests
+{
+    public class HealthHelperTests : AppTest
+    {
+        const string Consent = "window: Google account consent: read step count";
+
+        [Fact]
+        public void AuthorityIsGrantedAlreadyOrOnAsking()
+        {
+            Start(p => p["google"]["granted"] = true);
+            Assert.True((bool)Result("GetAuthority_Android"));
+            Assert.DoesNotContain(Consent, Lines);
+            Start();
+            Assert.True((bool)Result("GetAuthority_Android"));
+            Assert.Single(Lines, Consent);
+        }
+
+        [Fact]
+        public void AuthorityRefusedAnswersFalse()
+        {
+            Start(p => p["google"]["consent"] = false);
+            Assert.False((bool)Result("GetAuthority_Android"));
+            Assert.Contains(Consent, Lines);
+        }
+
+        [Fact]
+        public void StepsAreTodaysTotal()
+        {
+            Start(p => p["google"]["granted"] = true);
+            Assert.Equal(JObject.Parse("{'Steps':4321}"), JObject.Parse((string)Result("getHealthHelper_Android")));
+            Start(p => { p["google"]["granted"] = true; p["google"]["steps"] = 0; });
+            Assert.Equal(JObject.Parse("{'Steps':0}"), JObject.Parse((string)Result("getHealthHelper_Android")));
+        }
+    }
+}
