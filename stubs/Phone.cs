@@ -30,7 +30,6 @@ namespace Stubs
 
         public static T Get<T>(string key, T fallback = default) => Profile.SelectToken(key) is JToken t && t.Type != JTokenType.Null ? t.ToObject<T>() : fallback;
 
-        /// <summary>A file the profile names (an image the gallery or the camera gives), relative to the profile's folder; null when not named.</summary>
         public static string ProfileFile(string key) => Get<string>(key) is string name ? Path.Combine(ProfileDir, name) : null;
 
         public static string Storage(params string[] parts)

@@ -38,7 +38,6 @@ namespace AndroidX.Core.App
 
     public class NotificationManagerCompat : Java.Lang.Object
     {
-        /// <summary>The notifications on the phone, in the order they were posted.</summary>
         public static readonly List<Notification> Posted = new List<Notification>();
         static NotificationManagerCompat() { Phone.Resetting += Posted.Clear; }
 
@@ -50,7 +49,6 @@ namespace AndroidX.Core.App
             Phone.Print("notification", "#" + Posted.Count + " [" + notification.Channel + "] " + notification.Title + ": " + notification.Text);
         }
 
-        /// <summary>The user taps notification n (from 1): its content intent starts, and it goes away.</summary>
         public static void Tap(int n)
         {
             var notification = Posted[n - 1];
@@ -64,7 +62,6 @@ namespace AndroidX.Core.Content
 {
     public class FileProvider : ContentProvider
     {
-        /// <summary>A content: uri for a file under one of the roots that the provider's paths file (its meta-data) names.</summary>
         public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
         {
             XNamespace android = "http://schemas.android.com/apk/res/android";
@@ -80,9 +77,4 @@ namespace AndroidX.Core.Content
             throw new ArgumentException("Failed to find configured root that contains " + file.AbsolutePath);
         }
     }
-}
-
-namespace Android.Content
-{
-    public class ContentProvider : Java.Lang.Object { }
 }

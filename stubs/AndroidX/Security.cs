@@ -21,7 +21,6 @@ namespace AndroidX.Security.Crypto
         }
     }
 
-    /// <summary>Key names are keyed hashes and values AES-GCM with the name as associated data, in one JSON file per preferences name.</summary>
     public class EncryptedSharedPreferences : Java.Lang.Object, ISharedPreferences, ISharedPreferencesEditor
     {
         public enum PrefKeyEncryptionScheme { Aes256Siv }
@@ -85,23 +84,5 @@ namespace AndroidX.Security.Crypto
             Apply();
             return true;
         }
-    }
-}
-
-namespace Android.Content
-{
-    public interface ISharedPreferences : Android.Runtime.IJavaObject
-    {
-        string GetString(string key, string defValue);
-        ISharedPreferencesEditor Edit();
-    }
-
-    public interface ISharedPreferencesEditor : Android.Runtime.IJavaObject
-    {
-        ISharedPreferencesEditor PutString(string key, string value);
-        ISharedPreferencesEditor Remove(string key);
-        ISharedPreferencesEditor Clear();
-        void Apply();
-        bool Commit();
     }
 }

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Android.App;
 using Android.Content;
 using Android.OS;
@@ -51,7 +50,6 @@ namespace Firebase.Messaging
 
     public class FirebaseMessagingService : Service
     {
-        /// <summary>Hands an FCM message, its fields as the intent's extras, to the app's messaging service.</summary>
         public static void Deliver(Intent intent) => Of<FirebaseMessagingService>("com.google.firebase.MESSAGING_EVENT").HandleIntent(intent);
 
         public virtual void HandleIntent(Intent intent) => OnMessageReceived(new RemoteMessage(intent.Extras));
@@ -73,20 +71,6 @@ namespace Firebase.Messaging
         {
             public string Title { get; internal set; }
             public string Body { get; internal set; }
-        }
-    }
-}
-
-namespace Android.App
-{
-    public partial class Service
-    {
-        /// <summary>A new instance of the app's service whose intent filter names the action, as the system starts it.</summary>
-        internal static T Of<T>(string action) where T : Service
-        {
-            var type = Application.Context.GetType().Assembly.GetTypes().FirstOrDefault(t => typeof(T).IsAssignableFrom(t)
-                && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(action)));
-            return type == null ? null : (T)Activator.CreateInstance(type);
         }
     }
 }

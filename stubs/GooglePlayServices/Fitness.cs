@@ -23,7 +23,6 @@ namespace Android.Gms.Auth.Api.SignIn
 
         public static bool HasPermissions(GoogleSignInAccount account, IGoogleSignInOptionsExtension extension) => GoogleSignInAccount.Granted;
 
-        /// <summary>Shows the consent screen; the user's answer reaches the activity later, through OnActivityResult.</summary>
         public static void RequestPermissions(Activity activity, int requestCode, GoogleSignInAccount account, IGoogleSignInOptionsExtension extension)
         {
             Phone.Print("window", "Google account consent: read step count");
@@ -102,13 +101,5 @@ namespace Android.Gms.Fitness.Data
         internal DataSet(int steps) { DataPoints = steps > 0 ? new List<DataPoint> { new DataPoint(steps) } : new List<DataPoint>(); }
         public bool IsEmpty => DataPoints.Count == 0;
         public IList<DataPoint> DataPoints { get; }
-    }
-}
-
-namespace Java.Lang
-{
-    public class Exception : System.Exception
-    {
-        public Exception(string message) : base(message) { }
     }
 }

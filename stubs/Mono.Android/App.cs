@@ -67,9 +67,16 @@ namespace Android.App
         public virtual void OnCreate() { }
     }
 
-    public partial class Service : Context { }
+    public class Service : Context
+    {
+        internal static T Of<T>(string action) where T : Service
+        {
+            var type = Application.Context.GetType().Assembly.GetTypes().FirstOrDefault(t => typeof(T).IsAssignableFrom(t)
+                && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(action)));
+            return type == null ? null : (T)Activator.CreateInstance(type);
+        }
+    }
 
-    /// <summary>An activity of the app; the stand-in keeps the started ones as a stack, the top one resumed.</summary>
     public class Activity : Context
     {
         static readonly List<Activity> stack = new List<Activity>();
@@ -127,7 +134,6 @@ namespace Android.App
 
         internal void SendResult(int requestCode, Result resultCode, Intent data) => Phone.Post(() => OnActivityResult(requestCode, resultCode, data));
 
-        /// <summary>Starts an activity of the app from an intent: a running SingleTask activity gets it in OnNewIntent.</summary>
         public static void Start(Intent intent)
         {
             var running = stack.FirstOrDefault(a => a.GetType() == intent.Component);
@@ -149,7 +155,6 @@ namespace Android.App
         }
     }
 
-    /// <summary>The phone's other apps that answer StartActivityForResult, later: the gallery and the camera, from the device profile.</summary>
     static class OtherApps
     {
         internal static void Answer(Activity activity, Intent intent, int requestCode)
@@ -258,7 +263,6 @@ namespace Android.Content.PM
             public NameNotFoundException(string name) : base(name) { }
         }
 
-        /// <summary>The installed packages are the app itself and those of the device profile (name → installer).</summary>
         public string GetInstallerPackageName(string packageName)
         {
             if (packageName == Context.Manifest.Attribute("package").Value) return "com.android.vending";

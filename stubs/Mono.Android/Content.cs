@@ -97,13 +97,29 @@ namespace Android.Content
         }.Where(s => s != null));
     }
 
+    public class ContentProvider : Java.Lang.Object { }
+
+    public interface ISharedPreferences : Android.Runtime.IJavaObject
+    {
+        string GetString(string key, string defValue);
+        ISharedPreferencesEditor Edit();
+    }
+
+    public interface ISharedPreferencesEditor : Android.Runtime.IJavaObject
+    {
+        ISharedPreferencesEditor PutString(string key, string value);
+        ISharedPreferencesEditor Remove(string key);
+        ISharedPreferencesEditor Clear();
+        void Apply();
+        bool Commit();
+    }
+
     public class ContentValues : Java.Lang.Object
     {
         internal readonly Dictionary<string, string> Values = new Dictionary<string, string>();
         public void Put(string key, string value) => Values[key] = value;
     }
 
-    /// <summary>Opens file: uris and the content: uris that FileProvider and MediaStore handed out, all files in the phone's storage.</summary>
     public class ContentResolver : Java.Lang.Object
     {
         static readonly Dictionary<string, string> content = new Dictionary<string, string>();
@@ -180,7 +196,6 @@ namespace Android.OS
 
     public enum BuildVersionCodes { Lollipop = 21, O = 26, P = 28, Q = 29, Tiramisu = 33 }
 
-    /// <summary>The phone's build values, from the device profile's "build".</summary>
     public static class Build
     {
         static string Value(string name) => Phone.Get("build." + name, "unknown");
@@ -233,7 +248,6 @@ namespace Android.Provider
         }
     }
 
-    /// <summary>The phone's settings, from the device profile's "settings".</summary>
     public static class Settings
     {
         public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";

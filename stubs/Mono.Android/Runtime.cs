@@ -133,7 +133,6 @@ namespace Java.Interop
         public JniInstanceMethods InstanceMethods { get; }
     }
 
-    /// <summary>Finds the Java-side member by its JNI name and signature and calls it by reflection.</summary>
     public unsafe class JniInstanceMethods
     {
         readonly Type type;
@@ -235,5 +234,10 @@ namespace Java.Lang
         public static T GetObject<T>(IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer) where T : class, IJavaObject => GetObject<T>(handle, transfer);
 
         public void Dispose() { }
+    }
+
+    public class Exception : System.Exception
+    {
+        public Exception(string message) : base(message) { }
     }
 }

@@ -51,7 +51,6 @@ namespace Android.Views
         public WindowManagerFlags Flags { get; set; }
     }
 
-    /// <summary>An activity's window; each visible change is printed.</summary>
     public class Window : Java.Lang.Object
     {
         readonly Android.App.Activity activity;
@@ -97,7 +96,6 @@ namespace Android.Views
         }
     }
 
-    /// <summary>Builds views from the app's layout XML (Resources/layout), the ids taken from the app's Resource class.</summary>
     public class LayoutInflater : Java.Lang.Object
     {
         readonly Context context;
@@ -155,7 +153,6 @@ namespace Android.Animation
         public void Start() => IsStarted = true;
     }
 
-    /// <summary>Kept with its target and values; nothing is drawn.</summary>
     public class ObjectAnimator : ValueAnimator
     {
         public Android.Views.View Target { get; private set; }

@@ -58,7 +58,6 @@ namespace Android.Webkit
         public virtual bool OnJsPrompt(WebView view, string url, string message, string defaultValue, JsPromptResult result) => false;
     }
 
-    /// <summary>Runs no JavaScript: each script run in the page is printed, and the host acts as the page.</summary>
     public class WebView : Android.Views.View
     {
         WebViewClient client = new WebViewClient();
@@ -98,7 +97,6 @@ namespace Android.Webkit
             resultCallback?.OnReceiveValue(null);
         }
 
-        /// <summary>The page calls prompt(message, defaultValue); a prompt the chrome client leaves shows the browser's dialog.</summary>
         public string Prompt(string message, string defaultValue)
         {
             var result = new JsPromptResult();
@@ -106,14 +104,12 @@ namespace Android.Webkit
             return result.Result;
         }
 
-        /// <summary>The page calls a method of an interface added with AddJavascriptInterface.</summary>
         public void Invoke(string interfaceName, string method, params object[] args)
         {
             var target = interfaces[interfaceName];
             target.GetType().GetMethods().First(m => m.GetCustomAttribute<JavascriptInterfaceAttribute>() != null && m.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name == method).Invoke(target, args);
         }
 
-        /// <summary>The page follows a link.</summary>
         public void FollowLink(string url)
         {
             if (!client.ShouldOverrideUrlLoading(this, url)) LoadUrl(url);

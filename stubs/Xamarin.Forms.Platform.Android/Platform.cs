@@ -97,7 +97,6 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    /// <summary>Shows the app's pages: each element with a registered renderer gets its native view on screen.</summary>
     public class FormsAppCompatActivity : global::Android.App.Activity
     {
         Application application;

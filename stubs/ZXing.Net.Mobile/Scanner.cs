@@ -30,7 +30,6 @@ namespace ZXing.Mobile
         public CameraResolutionSelectorDelegate CameraResolutionSelector { get; set; }
     }
 
-    /// <summary>Scans until a code is in view or Cancel; the custom overlay is on screen meanwhile.</summary>
     public class MobileBarcodeScanner
     {
         TaskCompletionSource<Result> scan;
@@ -73,7 +72,6 @@ namespace ZXing.Mobile
             scan.SetResult(result);
         }
 
-        /// <summary>The camera's frame: the image fitted into the chosen resolution.</summary>
         static Result Decode(string image, CameraResolution resolution, MobileBarcodeScanningOptions options)
         {
             if (image == null) return null;
