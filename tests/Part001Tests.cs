@@ -58,7 +58,7 @@ namespace CYLAREX.Tests
             Call("openUri", "https://example.test/help");
             Assert.Contains("intent: android.intent.action.VIEW https://example.test/help", Lines);
             Call("displayAlert", "Title", "Message", "OK");
-            Assert.Contains("alert: Title: Message [OK]", Lines);
+            Assert.Single(Lines, "alert: Title: Message [OK]");
             Call("inAppBroeser", "https://example.test/terms", "Terms");
             var page = (InAppBrowserPage)((NavigationPage)Application.Current.MainPage).CurrentPage;
             Assert.Equal("Terms", page.Title);

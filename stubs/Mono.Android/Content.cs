@@ -161,7 +161,15 @@ namespace Android.Content.Res
 
     public class Resources : Java.Lang.Object
     {
-        public Android.Util.DisplayMetrics DisplayMetrics => new Android.Util.DisplayMetrics();
+        public Android.Util.DisplayMetrics DisplayMetrics
+        {
+            get
+            {
+                var metrics = new Android.Util.DisplayMetrics();
+                new Android.Views.Display().GetMetrics(metrics);
+                return metrics;
+            }
+        }
     }
 }
 

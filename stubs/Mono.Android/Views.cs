@@ -225,7 +225,10 @@ namespace Android.Media
 
     public static class MediaScannerConnection
     {
-        public static void ScanFile(Context context, string[] paths, string[] mimeTypes, Java.Lang.Object callback) { }
+        public static void ScanFile(Context context, string[] paths, string[] mimeTypes, Java.Lang.Object callback)
+        {
+            foreach (var path in paths.Where(File.Exists)) ContentResolver.Publish("content://media/external/images/media/" + Path.GetFileName(path), path);
+        }
     }
 }
 

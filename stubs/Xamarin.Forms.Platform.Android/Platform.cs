@@ -106,7 +106,10 @@ namespace Xamarin.Forms.Platform.Android
             this.application = application;
             var root = new global::Android.Widget.FrameLayout(this);
             SetContentView(root);
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => Phone.Print("alert", args.Title + ": " + args.Message + " [" + args.Cancel + "]"));
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) =>
+            {
+                if (!IsFinishing) Phone.Print("alert", args.Title + ": " + args.Message + " [" + args.Cancel + "]");
+            });
             Show(root, application.MainPage);
             if (application.MainPage is NavigationPage navigation)
             {
