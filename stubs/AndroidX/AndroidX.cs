@@ -64,9 +64,8 @@ namespace AndroidX.Core.Content
     {
         public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
         {
-            XNamespace android = "http://schemas.android.com/apk/res/android";
-            var provider = Context.Manifest.Descendants("provider").First(p => (string)p.Attribute(android + "authorities") == authority);
-            var paths = (string)provider.Element("meta-data").Attribute(android + "resource");
+            var provider = Context.Manifest.Descendants("provider").First(p => (string)p.Attribute(Context.AndroidNs + "authorities") == authority);
+            var paths = (string)provider.Element("meta-data").Attribute(Context.AndroidNs + "resource");
             foreach (var root in XElement.Load(Path.Combine(Phone.AppDir, "Resources", "xml", paths.Substring(paths.IndexOf('/') + 1) + ".xml")).Elements())
             {
                 var dir = root.Name.LocalName switch { "cache-path" => context.CacheDir.AbsolutePath, "files-path" => context.FilesDir.AbsolutePath, _ => null };

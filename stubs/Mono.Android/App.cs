@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Xml.Linq;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -161,22 +160,23 @@ namespace Android.App
         {
             Phone.Print("intent", intent.ToString());
             var target = intent.Action == Intent.ActionChooser ? (Intent)intent.Extras.Get(Intent.ExtraIntent) : intent;
-            var image = target.Action == Intent.ActionGetContent && target.Type?.StartsWith("image/") == true ? Phone.ProfileFile("gallery")
-                : target.Action == Android.Provider.MediaStore.ActionImageCapture ? Phone.ProfileFile("camera") : null;
+            bool camera = target.Action == Android.Provider.MediaStore.ActionImageCapture, gallery = target.Action == Intent.ActionGetContent;
+            if (!camera && !gallery) return;
+            var image = camera ? Phone.ProfileFile("camera") : target.Type?.StartsWith("image/") == true ? Phone.ProfileFile("gallery") : null;
             Phone.Post(() =>
             {
-                if (target.Action == Android.Provider.MediaStore.ActionImageCapture && image != null)
+                if (image == null)
+                {
+                    activity.SendResult(requestCode, Result.Canceled, null);
+                }
+                else if (camera)
                 {
                     File.Copy(image, ContentResolver.PathOf((Android.Net.Uri)target.Extras.Get(Android.Provider.MediaStore.ExtraOutput)), true);
                     activity.SendResult(requestCode, Result.Ok, null);
                 }
-                else if (image != null)
+                else
                 {
                     activity.SendResult(requestCode, Result.Ok, new Intent().SetData(ContentResolver.Publish("content://media/external/images/media/picked", image)));
-                }
-                else if (target.Action == Intent.ActionGetContent || target.Action == Android.Provider.MediaStore.ActionImageCapture)
-                {
-                    activity.SendResult(requestCode, Result.Canceled, null);
                 }
             });
         }
@@ -195,12 +195,8 @@ namespace Android.App
 
     public class NotificationManager : Java.Lang.Object
     {
-        internal static readonly Dictionary<string, NotificationChannel> Channels = new Dictionary<string, NotificationChannel>();
-        static NotificationManager() { Phone.Resetting += Channels.Clear; }
-
         public void CreateNotificationChannel(NotificationChannel channel)
         {
-            Channels[channel.Id] = channel;
             Phone.Print("notification", "channel " + channel.Id + " \"" + channel.Name + "\"");
         }
     }
@@ -265,7 +261,7 @@ namespace Android.Content.PM
 
         public string GetInstallerPackageName(string packageName)
         {
-            if (packageName == Context.Manifest.Attribute("package").Value) return "com.android.vending";
+            if (packageName == Android.App.Application.Context.PackageName) return "com.android.vending";
             var installer = Phone.Profile["packages"]?[packageName];
             if (installer == null) throw new ArgumentException("Unknown package: " + packageName);
             return (string)installer;
@@ -273,13 +269,12 @@ namespace Android.Content.PM
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {
-            if (packageName != Context.Manifest.Attribute("package").Value) throw new NameNotFoundException(packageName);
-            XNamespace android = "http://schemas.android.com/apk/res/android";
+            if (packageName != Android.App.Application.Context.PackageName) throw new NameNotFoundException(packageName);
             return new PackageInfo
             {
                 PackageName = packageName,
-                VersionName = (string)Context.Manifest.Attribute(android + "versionName"),
-                LongVersionCode = (long)Context.Manifest.Attribute(android + "versionCode"),
+                VersionName = (string)Context.Manifest.Attribute(Context.AndroidNs + "versionName"),
+                LongVersionCode = (long)Context.Manifest.Attribute(Context.AndroidNs + "versionCode"),
                 Signatures = (flags & PackageInfoFlags.Signatures) != 0 ? new List<Signature> { new Signature(Convert.FromBase64String(Phone.Get("signature", ""))) } : null
             };
         }

@@ -14,10 +14,11 @@ namespace Android.Content
         public const string NotificationService = "notification";
         public const string WindowService = "window";
 
+        internal static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+        static readonly string ManifestFile = Path.Combine(Phone.AppDir, "Properties", "AndroidManifest.xml");
         static XElement manifest;
         static Context() { Phone.Resetting += () => manifest = null; }
-        internal static XElement Manifest => manifest ??= File.Exists(Path.Combine(Phone.AppDir, "Properties", "AndroidManifest.xml"))
-            ? XElement.Load(Path.Combine(Phone.AppDir, "Properties", "AndroidManifest.xml")) : new XElement("manifest", new XAttribute("package", "app"));
+        internal static XElement Manifest => manifest ??= File.Exists(ManifestFile) ? XElement.Load(ManifestFile) : new XElement("manifest", new XAttribute("package", "app"));
 
         public Context() { }
         public Context(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer)
@@ -34,11 +35,11 @@ namespace Android.Content
         public Java.IO.File CacheDir => AppDir("cache");
         public Android.Content.PM.ApplicationInfo ApplicationInfo => new Android.Content.PM.ApplicationInfo
         {
-            Name = (string)Manifest.Element("application")?.Attribute(XName.Get("label", "http://schemas.android.com/apk/res/android")),
+            Name = (string)Manifest.Element("application")?.Attribute(AndroidNs + "label"),
             SourceDir = Application.Context.GetType().Assembly.Location
         };
 
-        Java.IO.File AppDir(string name) => new Java.IO.File(Directory.CreateDirectory(Phone.Storage("data", "data", PackageName, name)).FullName);
+        Java.IO.File AppDir(string name) => Java.IO.File.Folder("data", "data", PackageName, name);
 
         public virtual void StartActivity(Intent intent)
         {
@@ -229,7 +230,7 @@ namespace Android.OS
         public const string MediaMounted = "mounted";
         public static readonly string DirectoryPictures = "Pictures";
         public static string ExternalStorageState => MediaMounted;
-        public static Java.IO.File GetExternalStoragePublicDirectory(string type) => new Java.IO.File(Directory.CreateDirectory(Phone.Storage("sdcard", type)).FullName);
+        public static Java.IO.File GetExternalStoragePublicDirectory(string type) => Java.IO.File.Folder("sdcard", type);
     }
 }
 
@@ -285,6 +286,7 @@ namespace Java.IO
         public bool Exists() => System.IO.File.Exists(AbsolutePath) || Directory.Exists(AbsolutePath);
         public bool Mkdir() => !Exists() && Directory.Exists(Path.GetDirectoryName(AbsolutePath.TrimEnd('/'))) && Directory.CreateDirectory(AbsolutePath).Exists;
         public override string ToString() => AbsolutePath;
+        internal static File Folder(params string[] parts) => new File(Directory.CreateDirectory(Phone.Storage(parts)).FullName);
     }
 }
 

@@ -72,8 +72,15 @@ namespace Android.Views
         void Print(string detail) => Phone.Print("window", activity.GetType().Name + " " + detail);
         public void SetSoftInputMode(SoftInput mode) { }
         public void SetStatusBarColor(Android.Graphics.Color color) => Print("status bar #" + color.ToArgb().ToString("x8"));
-        public void AddFlags(WindowManagerFlags flags) => Attributes = new WindowManagerLayoutParams { ScreenBrightness = attributes.ScreenBrightness, Flags = attributes.Flags | flags };
-        public void ClearFlags(WindowManagerFlags flags) => Attributes = new WindowManagerLayoutParams { ScreenBrightness = attributes.ScreenBrightness, Flags = attributes.Flags & ~flags };
+        public void AddFlags(WindowManagerFlags flags) => SetFlags(Attributes.Flags | flags);
+        public void ClearFlags(WindowManagerFlags flags) => SetFlags(Attributes.Flags & ~flags);
+
+        void SetFlags(WindowManagerFlags flags)
+        {
+            var changed = Attributes;
+            changed.Flags = flags;
+            Attributes = changed;
+        }
     }
 
     public interface IWindowManager : Android.Runtime.IJavaObject
@@ -116,7 +123,7 @@ namespace Android.Views
         {
             var type = typeof(View).Assembly.GetType("Android.Widget." + element.Name.LocalName) ?? typeof(View).Assembly.GetType("Android.Views." + element.Name.LocalName);
             var view = (View)Activator.CreateInstance(type, context);
-            var id = (string)element.Attribute(XName.Get("id", "http://schemas.android.com/apk/res/android"));
+            var id = (string)element.Attribute(Context.AndroidNs + "id");
             if (id != null) view.Id = (int)Resource("Id").GetField(id.Substring(id.IndexOf('/') + 1)).GetValue(null);
             foreach (var child in element.Elements()) ((ViewGroup)view).AddView(Build(child));
             return view;
