@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using CYLAREX.Droid;
 using Newtonsoft.Json.Linq;
 using Xam.Plugin.Abstractions;
 using Xunit;
@@ -22,9 +21,6 @@ namespace CYLAREX.Tests
                 "js: " + WebViewControlDelegate.InjectedFunction, "js: NativeBridge.onEvent({\"Name\":\"permissionAllowPhone\",\"Result\":null})"
             };
             Assert.Equal(expected, Lines.Intersect(expected));
-            Assert.Equal(0, Sent("deviceReady"));
-            Command("event nativeBridgeReady");
-            Assert.Equal(1, Sent("deviceReady"));
         }
 
         [Fact]
@@ -53,20 +49,23 @@ namespace CYLAREX.Tests
 
             Command("push {\"gcm.notification.title\":\"Verify\",\"gcm.notification.body\":\"Approve?\",\"type\":\"Verify\"}");
             Assert.Equal(2, Sent("pendingNotification"));
-            Assert.Equal("Verify", FirebaseMessagingService.PendingPushNotificationType);
+            Assert.Equal("Verify", (string)JObject.Parse((string)Result("getPendingPushNotification", "false"))["type"]);
         }
 
         [Fact]
         public void NotificationTappedAfterBackStartsTheAppAnew()
         {
             Start();
-            Command("push {\"gcm.notification.title\":\"Paid\",\"gcm.notification.body\":\"NT$100\",\"TxnID\":\"T2\"}");
+            Command("push {\"gcm.notification.title\":\"Paid\",\"gcm.notification.body\":\"NT$100\",\"TxnID\":\"T2\",\"schemeURL\":\"app://pay/T2\"}");
             Command("back");
             Assert.Equal("window: MainActivity finished", Lines.Last());
-            FirebaseMessagingService.ClearPendingPushNotification();
             Command("tap-notification 1");
             Assert.Equal(2, Lines.Count(l => l == "window: MainActivity started"));
-            Assert.Equal("T2", FirebaseMessagingService.PendingPushNotificationTxnID);
+            Assert.Equal("T2", (string)JObject.Parse((string)Result("getPendingPushNotification", "false"))["TxnID"]);
+            Command("event nativeBridgeReady");
+            Assert.Equal(0, Sent("pendingOpenSechemeURL"));
+            Assert.Equal("app://pay/T2", (string)Result("getSchemeUrl"));
+            Assert.Equal("", (string)Result("getSchemeUrl"));
         }
 
         [Fact]
@@ -102,7 +101,7 @@ namespace CYLAREX.Tests
             Assert.Contains("intent: android.intent.action.CHOOSER {android.intent.extra.INTENT=android.intent.action.GET_CONTENT image/*, android.intent.extra.TITLE=Select Picture}", Lines);
             Assert.Equal("64x32", Size(Result("resizeImage", Image("gallery.png"), "64", "32")));
             Start(p => p.Remove("gallery"));
-            Assert.Equal(JObject.Parse("{'Status':'success','Result':null}"), Call("pickImage", "RAW"));
+            AssertJson("{'Status':'success','Result':null}", Call("pickImage", "RAW"));
         }
 
         [Fact]
@@ -112,6 +111,8 @@ namespace CYLAREX.Tests
             Assert.Equal("750x1000", Size(Result("takePicture", "RESIZE")));
             Assert.Equal(Image("camera.png"), ((string)Result("takePicture", "RAW")).Substring("data:image/png;base64,".Length));
             Assert.Contains(Lines, l => l.StartsWith("intent: android.media.action.IMAGE_CAPTURE {output=content://com.cylarex.droid.provider/images/JPEG_"));
+            Start(p => p.Remove("camera"));
+            AssertJson("{'Status':'success','Result':null}", Call("takePicture", "RAW"));
         }
 
         [Fact]

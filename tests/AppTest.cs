@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SkiaSharp;
 using Stubs;
+using Xunit;
 
 namespace CYLAREX.Tests
 {
@@ -49,6 +50,9 @@ namespace CYLAREX.Tests
         protected JToken Result(string name, params string[] args) => Call(name, args)["Result"];
 
         protected int Sent(string eventName) => Lines.Count(l => l.StartsWith("js: NativeBridge.onEvent({\"Name\":\"" + eventName + "\""));
+
+        /// <summary>Compares JSON by its text: xUnit compares two Json.NET values by their count of members alone.</summary>
+        protected static void AssertJson(string expected, JToken actual) => Assert.Equal(JToken.Parse(expected).ToString(Formatting.None), actual?.ToString(Formatting.None));
 
         protected static string Image(string name) => Convert.ToBase64String(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, name)));
 

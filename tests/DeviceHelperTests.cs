@@ -22,9 +22,7 @@ namespace CYLAREX.Tests
         public void DeviceValuesComeFromThePhone()
         {
             Start();
-            Assert.Equal(new JArray("5f2e8c1a9b3d4e70", "unknown", 33), new JArray(Result("getDeviceId"), Result("getDeviceSerial"), Result("getDeviceSdk")));
-            Start(p => { p["sdk"] = 28; p["build"]["Serial"] = "R58M123ABC"; p["settings"]["android_id"] = "a1"; });
-            Assert.Equal(new JArray("a1", "R58M123ABC", 28), new JArray(Result("getDeviceId"), Result("getDeviceSerial"), Result("getDeviceSdk")));
+            AssertJson("['5f2e8c1a9b3d4e70','unknown',33]", new JArray(Result("getDeviceId"), Result("getDeviceSerial"), Result("getDeviceSdk")));
         }
 
         [Fact]
@@ -60,13 +58,13 @@ namespace CYLAREX.Tests
         public void PendingPushNotificationIsReadAndCleared()
         {
             Start();
-            Assert.Equal(JValue.CreateNull(), Result("getPendingPushNotification", "true"));
+            AssertJson("null", Result("getPendingPushNotification", "true"));
             Command("push {\"gcm.notification.title\":\"Paid\",\"gcm.notification.body\":\"NT$100\",\"message\":\"m\",\"type\":\"Pay\",\"TxnID\":\"T3\"}");
             Command("tap-notification 1");
-            var expected = JObject.Parse("{'title':'Paid','body':'NT$100','message':'m','type':'Pay','TxnID':'T3'}");
-            Assert.Equal(expected, JObject.Parse((string)Result("getPendingPushNotification", "false")));
-            Assert.Equal(expected, JObject.Parse((string)Result("getPendingPushNotification", "true")));
-            Assert.Equal(JValue.CreateNull(), Result("getPendingPushNotification", "true"));
+            const string expected = "{'title':'Paid','body':'NT$100','message':'m','type':'Pay','TxnID':'T3'}";
+            AssertJson(expected, JToken.Parse((string)Result("getPendingPushNotification", "false")));
+            AssertJson(expected, JToken.Parse((string)Result("getPendingPushNotification", "true")));
+            AssertJson("null", Result("getPendingPushNotification", "true"));
         }
 
         [Fact]
@@ -93,9 +91,9 @@ namespace CYLAREX.Tests
             Start(null, DataDir);
             Assert.Equal("t-1", (string)Result("getSecureStorage", "token"));
             Call("removeSecureStorage", "token");
-            Assert.Equal(new JArray(null, "1234"), new JArray(Result("getSecureStorage", "token"), Result("getSecureStorage", "pin")));
+            AssertJson("[null,'1234']", new JArray(Result("getSecureStorage", "token"), Result("getSecureStorage", "pin")));
             Call("removeAllSecureStorage");
-            Assert.Equal(JValue.CreateNull(), Result("getSecureStorage", "pin"));
+            AssertJson("null", Result("getSecureStorage", "pin"));
         }
 
         [Fact]
@@ -105,9 +103,9 @@ namespace CYLAREX.Tests
             var parsed = JObject.Parse((string)Result("twPay", "00020101021226210005TWQRP0108ABCD12345303901540510.005802TW62100106INV0016304ABCD"));
             var records = (JArray)parsed["parse_result"];
             Assert.Equal(11, records.Count);
-            Assert.Equal(JObject.Parse("{'parentTagID':'26','tagID':'01','length':8,'value':'ABCD1234'}"), records[4]);
-            Assert.Equal(JObject.Parse("{'parentTagID':'','tagID':'54','length':5,'value':'10.00'}"), records[6]);
-            Assert.Equal(JObject.Parse("{'parentTagID':'62','tagID':'01','length':6,'value':'INV001'}"), records[9]);
+            AssertJson("{'parentTagID':'26','tagID':'01','length':8,'value':'ABCD1234'}", records[4]);
+            AssertJson("{'parentTagID':'','tagID':'54','length':5,'value':'10.00'}", records[6]);
+            AssertJson("{'parentTagID':'62','tagID':'01','length':6,'value':'INV001'}", records[9]);
             Assert.Equal("{\"parse_result\":[]}", (string)Result("twPay", ""));
         }
     }

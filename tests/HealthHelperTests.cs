@@ -30,9 +30,9 @@ namespace CYLAREX.Tests
         public void StepsAreTodaysTotal()
         {
             Start(p => p["google"]["granted"] = true);
-            Assert.Equal(JObject.Parse("{'Steps':4321}"), JObject.Parse((string)Result("getHealthHelper_Android")));
+            AssertJson("{'Steps':4321}", JToken.Parse((string)Result("getHealthHelper_Android")));
             Start(p => { p["google"]["granted"] = true; p["google"]["steps"] = 0; });
-            Assert.Equal(JObject.Parse("{'Steps':0}"), JObject.Parse((string)Result("getHealthHelper_Android")));
+            AssertJson("{'Steps':0}", JToken.Parse((string)Result("getHealthHelper_Android")));
         }
     }
 }

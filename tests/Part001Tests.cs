@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -16,8 +17,8 @@ namespace CYLAREX.Tests
         public void KeyIsInitialisedAndDataRoundTrips()
         {
             Start();
-            Assert.Equal(JObject.Parse("{'Status':'error','Result':'Key is not available'}"), Call("encrypt", "aes", "x"));
-            Assert.Equal(JObject.Parse("{'Status':'error','Result':'Invalid method'}"), Call("decrypt", "des", "AAAA"));
+            AssertJson("{'Status':'error','Result':'Key is not available'}", Call("encrypt", "aes", "x"));
+            AssertJson("{'Status':'error','Result':'Invalid method'}", Call("decrypt", "des", "AAAA"));
             Assert.Equal("error", (string)Call("initKey", "AAAA")["Status"]);
 
             using var rsa = RSA.Create();
@@ -37,7 +38,7 @@ namespace CYLAREX.Tests
         {
             Start();
             Assert.Equal("available", (string)Result("getFingerprintAvailability"));
-            Assert.Equal(JObject.Parse("{'Authenticated':true,'Status':'succeeded','ErrorMessage':null}"), JObject.Parse((string)Result("requestAuthWithFingerptint", "pay")));
+            AssertJson("{'Authenticated':true,'Status':'succeeded','ErrorMessage':null}", JToken.Parse((string)Result("requestAuthWithFingerptint", "pay")));
             Assert.Contains("alert: 生物辨識: 請進行生物辨識確認身份 [取消]", Lines);
 
             Start(p => p["fingerprint"]["availability"] = "NoFingerprint");
@@ -49,7 +50,7 @@ namespace CYLAREX.Tests
         public void CallsTheHandlerAnswersItself()
         {
             Start();
-            Assert.Equal(JObject.Parse("{'Platform':'Android','Version':'13','Model':'Pixel 7','Idiom':'Phone'}"), JObject.Parse((string)Result("getDeviceInfo")));
+            AssertJson("{'Platform':'Android','Version':'13','Model':'Pixel 7','Idiom':'Phone'}", JToken.Parse((string)Result("getDeviceInfo")));
             Assert.Null(Call("setProfileImage", "data:image/png;base64,AAAA"));
             Assert.Equal("data:image/png;base64,AAAA", (string)Result("getProfileImage"));
             Assert.Equal("", (string)Result("getSchemeUrl"));
@@ -63,6 +64,15 @@ namespace CYLAREX.Tests
             var page = (InAppBrowserPage)((NavigationPage)Application.Current.MainPage).CurrentPage;
             Assert.Equal("Terms", page.Title);
             Assert.Equal("https://example.test/terms", ((UrlWebViewSource)((WebView)page.Content).Source).Url);
+        }
+
+        [Fact]
+        public void DecodeReadsTheCodeInAnImage()
+        {
+            Start();
+            var picker = (Droid.ImagePicker_Android)DependencyService.Get<IImagePicker>();
+            Assert.Equal("CYLAREX-CAMERA-QR", WebViewRequestHandler.Instance.Decode(picker.GetBinaryBitmap(File.OpenRead(Path.Combine(AppContext.BaseDirectory, "camera.png")))).Text);
+            Assert.Null(WebViewRequestHandler.Instance.Decode(picker.GetBinaryBitmap(File.OpenRead(Path.Combine(AppContext.BaseDirectory, "blank.png")))));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.IO;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Stubs;
 using TW.Com.Cyberio.Twpaylib;
@@ -8,6 +9,7 @@ using Xunit;
 
 namespace CYLAREX.Tests
 {
+    /// <summary>The binding's calls that the twPay job does not make.</summary>
     public class TwPayBindingTests
     {
         public TwPayBindingTests()
@@ -16,14 +18,10 @@ namespace CYLAREX.Tests
         }
 
         [Fact]
-        public void ModelFindsKnownTagsAndNotUnknownOnes()
+        public void ModelFindsRecordsByIndexAndTagId()
         {
             var model = new EmvcoModel(Android.App.Application.Context);
-            int index = model.GetIndexByTagID("2600");
-            Assert.True(index > 0);
-            Assert.NotNull(model.GetRecordByIndex(index));
-            Assert.NotNull(model.GetRecordByTagID("6201"));
-            Assert.Equal(-1, model.GetIndexByTagID("6299"));
+            Assert.Same(model.GetRecordByTagID("2600"), model.GetRecordByIndex(100));
             Assert.Null(model.GetRecordByTagID("6299"));
         }
 
@@ -39,13 +37,9 @@ namespace CYLAREX.Tests
             Assert.Equal("ABC123", data.GetValueByFullTagID("6201"));
             Assert.Null(data.GetValueByFullTagID("01"));
 
-            data.SaveToJsonFile(context);
             data.SaveTWQRPJsonFile(context);
-            var parsed = JObject.Parse(File.ReadAllText(Path.Combine(context.FilesDir.AbsolutePath, Common.ParsedJsonFile)));
-            Assert.Equal(3, ((JArray)parsed[Common.ParsedJsonRootKey]).Count);
-            Assert.Equal("62", (string)parsed[Common.ParsedJsonRootKey][2]["parentTagID"]);
             var twqrp = JObject.Parse(File.ReadAllText(Path.Combine(context.FilesDir.AbsolutePath, Common.TwqrpJsonFile)));
-            Assert.Equal("ABC123", (string)twqrp["6201"]);
+            Assert.Equal("{\"00\":\"01\",\"62\":\"0106ABC123\",\"6201\":\"ABC123\"}", twqrp.ToString(Formatting.None));
         }
     }
 }
