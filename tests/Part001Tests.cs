@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -61,9 +62,7 @@ namespace CYLAREX.Tests
             Call("displayAlert", "Title", "Message", "OK");
             Assert.Single(Lines, "alert: Title: Message [OK]");
             Call("inAppBroeser", "https://example.test/terms", "Terms");
-            var page = (InAppBrowserPage)((NavigationPage)Application.Current.MainPage).CurrentPage;
-            Assert.Equal("Terms", page.Title);
-            Assert.Equal("https://example.test/terms", ((UrlWebViewSource)((WebView)page.Content).Source).Url);
+            Assert.Equal(new[] { "page: pushed InAppBrowserPage \"Terms\"", "window: load https://example.test/terms" }, Lines.TakeLast(2));
         }
 
         [Fact]

@@ -72,7 +72,8 @@ namespace AndroidHost
                         Run(() => FirebaseMessagingService.Deliver(intent));
                         break;
                     case "tap-notification":
-                        Run(() => NotificationManagerCompat.Tap(int.Parse(arg)));
+                        var notification = NotificationManagerCompat.Posted.ElementAtOrDefault(int.Parse(arg) - 1) ?? throw new InvalidOperationException("no such notification");
+                        Run(() => NotificationManagerCompat.Tap(notification));
                         break;
                     case "tap":
                         var view = Activity.Resumed.ContentView.FindViewById<Android.Views.View>((int)typeof(CYLAREX.Droid.Resource.Id).GetField(arg).GetValue(null))
@@ -88,7 +89,8 @@ namespace AndroidHost
                         break;
                     case "ssl-error":
                         page = Page;
-                        Run(() => page.ReportSslError(Enum.Parse<SslErrorType>(arg, true)));
+                        var error = Enum.Parse<SslErrorType>(arg, true);
+                        Run(() => page.ReportSslError(error));
                         break;
                     default:
                         throw new ArgumentException("unknown command");

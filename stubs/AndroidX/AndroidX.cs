@@ -29,7 +29,7 @@ namespace AndroidX.Core.App
             public Builder SetContentTitle(string title) { notification.Title = title; return this; }
             public Builder SetContentText(string text) { notification.Text = text; return this; }
             public Builder SetSound(Android.Net.Uri sound) => this;
-            public Builder SetAutoCancel(bool autoCancel) => this;
+            public Builder SetAutoCancel(bool autoCancel) { notification.AutoCancel = autoCancel; return this; }
             public Builder SetContentIntent(PendingIntent intent) { notification.ContentIntent = intent; return this; }
             public Builder SetStyle(Style style) { if (style is BigTextStyle big) notification.Text = big.Text; return this; }
             public Notification Build() => notification;
@@ -49,10 +49,9 @@ namespace AndroidX.Core.App
             Phone.Print("notification", "#" + Posted.Count + " [" + notification.Channel + "] " + notification.Title + ": " + notification.Text);
         }
 
-        public static void Tap(int n)
+        public static void Tap(Notification notification)
         {
-            var notification = Posted[n - 1];
-            Posted[n - 1] = null;
+            if (notification.AutoCancel) Posted[Posted.IndexOf(notification)] = null;
             Android.App.Activity.Start(notification.ContentIntent.Intent);
         }
     }

@@ -78,11 +78,5 @@ namespace AndroidX.Security.Crypto
         }
 
         public void Apply() => File.WriteAllText(file, values.ToString());
-
-        public bool Commit()
-        {
-            Apply();
-            return true;
-        }
     }
 }

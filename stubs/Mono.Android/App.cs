@@ -30,7 +30,6 @@ namespace Android.App
     public sealed class ActivityAttribute : Attribute
     {
         public bool MainLauncher { get; set; }
-        public string Label { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
         public LaunchMode LaunchMode { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
@@ -99,8 +98,6 @@ namespace Android.App
         public virtual void OnBackPressed() => Finish();
 
         public void SetContentView(View view) => ContentView = view;
-        public T FindViewById<T>(int id) where T : View => ContentView?.FindViewById<T>(id);
-        public void RunOnUiThread(Action action) => Phone.Post(action);
 
         public virtual void Finish()
         {
@@ -213,6 +210,7 @@ namespace Android.App
     public class Notification : Java.Lang.Object
     {
         internal string Title, Text, Channel;
+        internal bool AutoCancel;
         internal PendingIntent ContentIntent;
     }
 }
@@ -224,9 +222,9 @@ namespace Android.Content.PM
     [Flags]
     public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400 }
 
-    public enum LaunchMode { Multiple, SingleTop, SingleTask, SingleInstance }
+    public enum LaunchMode { SingleTask = 2 }
 
-    public enum ScreenOrientation { Unspecified = -1, Portrait = 1 }
+    public enum ScreenOrientation { Portrait = 1 }
 
     [Flags]
     public enum PackageInfoFlags { Signatures = 0x40 }
@@ -261,7 +259,6 @@ namespace Android.Content.PM
 
         public string GetInstallerPackageName(string packageName)
         {
-            if (packageName == Android.App.Application.Context.PackageName) return "com.android.vending";
             var installer = Phone.Profile["packages"]?[packageName];
             if (installer == null) throw new ArgumentException("Unknown package: " + packageName);
             return (string)installer;

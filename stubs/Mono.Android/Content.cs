@@ -112,7 +112,6 @@ namespace Android.Content
         ISharedPreferencesEditor Remove(string key);
         ISharedPreferencesEditor Clear();
         void Apply();
-        bool Commit();
     }
 
     public class ContentValues : Java.Lang.Object
@@ -197,13 +196,12 @@ namespace Android.OS
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
         internal void Put(string key, object value) => values[key] = value;
         internal object Get(string key) => values.TryGetValue(key, out var value) ? value : null;
-        public void PutString(string key, string value) => values[key] = value;
         public string GetString(string key) => values.TryGetValue(key, out var value) ? value as string : null;
         public ICollection<string> KeySet() => values.Keys;
         public override string ToString() => "{" + string.Join(", ", values.Select(p => p.Key + "=" + p.Value)) + "}";
     }
 
-    public enum BuildVersionCodes { Lollipop = 21, O = 26, P = 28, Q = 29, Tiramisu = 33 }
+    public enum BuildVersionCodes { Lollipop = 21, O = 26 }
 
     public static class Build
     {

@@ -25,7 +25,6 @@ namespace Android.Graphics
             internal readonly SKEncodedImageFormat Format;
             CompressFormat(SKEncodedImageFormat format) { Format = format; }
             public static readonly CompressFormat Png = new CompressFormat(SKEncodedImageFormat.Png);
-            public static readonly CompressFormat Jpeg = new CompressFormat(SKEncodedImageFormat.Jpeg);
         }
 
         public int Width => Skia.Width;

@@ -20,7 +20,7 @@ namespace Android.Runtime
 
     public sealed class GeneratedEnumAttribute : Attribute { }
 
-    public enum JniHandleOwnership { DoNotTransfer, TransferLocalRef, TransferGlobalRef }
+    public enum JniHandleOwnership { DoNotTransfer, TransferLocalRef }
 
     public interface IJavaObject
     {

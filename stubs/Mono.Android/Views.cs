@@ -22,7 +22,6 @@ namespace Android.Views
         public View(Context context) { Context = context; }
         public Context Context { get; }
         public int Id { get; set; } = -1;
-        public float Y { get; set; }
         public StatusBarVisibility SystemUiVisibility { get; set; }
         public event EventHandler Click;
         internal readonly List<View> Children = new List<View>();
@@ -145,7 +144,7 @@ namespace Android.Animation
 {
     public interface ITimeInterpolator : Android.Runtime.IJavaObject { }
 
-    public enum ValueAnimatorRepeatMode { Restart = 1, Reverse = 2 }
+    public enum ValueAnimatorRepeatMode { Restart = 1 }
 
     public class ValueAnimator : Java.Lang.Object
     {
@@ -181,7 +180,7 @@ namespace Android.Widget
         public ImageView(Context context) : base(context) { }
     }
 
-    public enum ToastLength { Short, Long }
+    public enum ToastLength { Short }
 
     public class Toast : Java.Lang.Object
     {
@@ -258,8 +257,6 @@ namespace Java.Security
         public static MessageDigest GetInstance(string algorithm) => new MessageDigest(algorithm.Replace("-", "").ToUpperInvariant() switch
         {
             "SHA" or "SHA1" => HashAlgorithmName.SHA1,
-            "SHA256" => HashAlgorithmName.SHA256,
-            "MD5" => HashAlgorithmName.MD5,
             _ => throw new ArgumentException(algorithm + " MessageDigest not available")
         });
         public void Update(byte[] input) => hash.AppendData(input);

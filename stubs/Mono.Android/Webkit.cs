@@ -15,7 +15,6 @@ namespace Android.Webkit
     public class WebSettings : Java.Lang.Object
     {
         public bool JavaScriptEnabled { get; set; }
-        public bool DomStorageEnabled { get; set; }
     }
 
     public interface IValueCallback : Android.Runtime.IJavaObject
@@ -34,13 +33,11 @@ namespace Android.Webkit
     {
         public string Result { get; private set; }
         public void Confirm(string result) => Result = result;
-        public void Cancel() => Result = null;
     }
 
     public class SslErrorHandler : Java.Lang.Object
     {
         public void Cancel() => Phone.Print("window", "certificate error, load cancelled");
-        public void Proceed() => Phone.Print("window", "certificate error, load proceeds");
     }
 
     public class WebViewClient : Java.Lang.Object

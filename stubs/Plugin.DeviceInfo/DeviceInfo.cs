@@ -1,9 +1,9 @@
 // Stand-in for Plugin.DeviceInfo: the phone's platform, version and model from its Build values.
 namespace Plugin.DeviceInfo
 {
-    public enum Platform { Unknown, Android }
+    public enum Platform { Android = 1 }
 
-    public enum Idiom { Unknown, Phone }
+    public enum Idiom { Phone = 1 }
 
     public static class CrossDeviceInfo
     {

@@ -12,6 +12,7 @@ using Stubs;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.WebView), typeof(WebViewRenderer))]
 namespace Xamarin.Forms
 {
     public static class Forms
@@ -94,6 +95,17 @@ namespace Xamarin.Forms.Platform.Android
             var old = Element;
             Element = (TView)element;
             OnElementChanged(new ElementChangedEventArgs<TView>(old, Element));
+        }
+    }
+
+    public class WebViewRenderer : ViewRenderer<WebView, global::Android.Webkit.WebView>
+    {
+        public WebViewRenderer(global::Android.Content.Context context) : base(context) { }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<WebView> e)
+        {
+            SetNativeControl(new global::Android.Webkit.WebView(Context));
+            if (e.NewElement.Source is UrlWebViewSource source) Control.LoadUrl(source.Url);
         }
     }
 
