@@ -18,7 +18,7 @@ namespace CYLAREX.Tests
                 "window: SplashActivity started", "window: SplashActivity finished", "window: MainActivity started",
                 "log: D/FirebaseMessaging: Subscribed to topic all", "notification: channel valnetix_channel \"通知\"",
                 "permission: asked android.permission.POST_NOTIFICATIONS", "window: load file:///android_asset/index.html",
-                "js: " + WebViewControlDelegate.InjectedFunction, "js: NativeBridge.onEvent({\"Name\":\"permissionAllowPhone\",\"Result\":null})"
+                "js: " + WebViewControlDelegate.InjectedFunction, "js: NativeBridge.onEvent({\"Name\":\"permissionAllowNotification\",\"Result\":null})"
             };
             Assert.Equal(expected, Lines.Intersect(expected));
         }
@@ -27,7 +27,7 @@ namespace CYLAREX.Tests
         public void NotificationPermissionIsAskedOnSdk33Only()
         {
             Start(p => p["permissions"]["android.permission.POST_NOTIFICATIONS"] = false);
-            Assert.Equal(1, Sent("permissionRejectPhone"));
+            Assert.Equal(1, Sent("permissionRejectNotification"));
             Start(p => p["sdk"] = 28);
             Assert.DoesNotContain(Lines, l => l.StartsWith("permission:"));
             Assert.Contains("notification: channel valnetix_channel \"通知\"", Lines);

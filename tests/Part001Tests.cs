@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
+using Stubs;
 using Xamarin.Forms;
 using Xunit;
 
@@ -40,7 +42,7 @@ namespace CYLAREX.Tests
             Start();
             Assert.Equal("available", (string)Result("getFingerprintAvailability"));
             AssertJson("{'Authenticated':true,'Status':'succeeded','ErrorMessage':null}", JToken.Parse((string)Result("requestAuthWithFingerptint", "pay")));
-            Assert.Contains("alert: 生物辨識: 請進行生物辨識確認身份 [取消]", Lines);
+            Assert.Contains("alert: 生物辨識: pay [取消]", Lines);
 
             Start(p => p["fingerprint"]["availability"] = "NoFingerprint");
             Assert.Equal("noFingerprint", (string)Result("getFingerprintAvailability"));
@@ -72,6 +74,12 @@ namespace CYLAREX.Tests
             var picker = (Droid.ImagePicker_Android)DependencyService.Get<IImagePicker>();
             Assert.Equal("CYLAREX-CAMERA-QR", WebViewRequestHandler.Instance.Decode(picker.GetBinaryBitmap(File.OpenRead(Path.Combine(AppContext.BaseDirectory, "camera.png")))).Text);
             Assert.Null(WebViewRequestHandler.Instance.Decode(picker.GetBinaryBitmap(File.OpenRead(Path.Combine(AppContext.BaseDirectory, "blank.png")))));
+
+            Start(p => p.Remove("gallery"));
+            Task<ZXing.BinaryBitmap> cancelled = null;
+            Phone.Post(() => cancelled = picker.ScanAsyncGallery());
+            Phone.RunPending();
+            Assert.Null(cancelled.Result);
         }
 
         [Fact]

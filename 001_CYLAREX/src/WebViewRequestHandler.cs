@@ -203,6 +203,7 @@ namespace CYLAREX
                         using (MemoryStream ms = new MemoryStream())
                         {
                             getImage.CopyTo(ms);
+                            getImage.Dispose();
                             var s1 = String.Format("data:image/png;base64,{0}", Convert.ToBase64String(ms.ToArray()));
                             _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", s1));
                         }
@@ -446,6 +447,7 @@ namespace CYLAREX
                         using (MemoryStream ms = new MemoryStream())
                         {
                             getImageCamera.CopyTo(ms);
+                            getImageCamera.Dispose();
                             var s1 = String.Format("data:image/png;base64,{0}", Convert.ToBase64String(ms.ToArray()));
                             _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", s1));
                         }
@@ -627,7 +629,7 @@ namespace CYLAREX
 
         async Task<FingerprintAuthResult> requestAuthWithFingerptintAsync(string msg, string fallBackTitle)
         {
-            var request = new AuthenticationRequestConfiguration("生物辨識", "請進行生物辨識確認身份")
+            var request = new AuthenticationRequestConfiguration("生物辨識", msg)
             {
                 AllowAlternativeAuthentication = false,
                 FallbackTitle = fallBackTitle,

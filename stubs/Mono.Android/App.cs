@@ -231,8 +231,8 @@ namespace Android.Content.PM
 
     public class ApplicationInfo : Java.Lang.Object
     {
-        public string Name { get; internal set; }
         public string SourceDir { get; internal set; }
+        public string LoadLabel(PackageManager pm) => (string)Context.Manifest.Element("application")?.Attribute(Context.AndroidNs + "label");
     }
 
     public class Signature : Java.Lang.Object

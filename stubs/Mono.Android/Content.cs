@@ -35,7 +35,6 @@ namespace Android.Content
         public Java.IO.File CacheDir => AppDir("cache");
         public Android.Content.PM.ApplicationInfo ApplicationInfo => new Android.Content.PM.ApplicationInfo
         {
-            Name = (string)Manifest.Element("application")?.Attribute(AndroidNs + "label"),
             SourceDir = Application.Context.GetType().Assembly.Location
         };
 

@@ -157,6 +157,7 @@ namespace Android.Animation
         public ValueAnimator SetDuration(long duration) { Duration = duration; return this; }
         public void SetInterpolator(ITimeInterpolator value) => Interpolator = value;
         public void Start() => IsStarted = true;
+        public void Cancel() => IsStarted = false;
     }
 
     public class ObjectAnimator : ValueAnimator

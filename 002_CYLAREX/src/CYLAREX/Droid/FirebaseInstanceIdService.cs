@@ -8,7 +8,7 @@ using Firebase.Iid;
 
 namespace CYLAREX.Droid
 {
-    [Service(Exported = true)]
+    [Service(Exported = false)]
     [IntentFilter(new[] { "com.google.firebase.INSTANCE_ID_EVENT" })]
     public class FirebaseInstanceIdService : Firebase.Iid.FirebaseInstanceIdService
     {

@@ -15,7 +15,7 @@ using Firebase.Messaging;
 
 namespace CYLAREX.Droid
 {
-    [Service(Exported = true)]
+    [Service(Exported = false)]
     [IntentFilter(new[] { "com.google.firebase.MESSAGING_EVENT" })]
     public class FirebaseMessagingService : Firebase.Messaging.FirebaseMessagingService
     {
@@ -88,7 +88,7 @@ namespace CYLAREX.Droid
 
             if(title == "")
             {
-                title = this.ApplicationInfo.Name;
+                title = this.ApplicationInfo.LoadLabel(PackageManager);
             }
 
             var pendingIntent = PendingIntent.GetActivity(this, requestCode, intent, PendingIntentFlags.Immutable);

@@ -172,6 +172,10 @@ namespace CYLAREX.Droid
         public async Task<BinaryBitmap> ScanAsyncGallery() 
         {
             Stream stream = await GetImageStreamAsync("QRCODE");
+            if (stream == null)
+            {
+                return null;
+            }
             return GetBinaryBitmap(stream);
         }
 
@@ -203,7 +207,7 @@ namespace CYLAREX.Droid
             gallery.Click += (s,e) => { isOpenGallery = true; scanner.Cancel(); };
             scanner.CustomOverlay = customOView;
             // Moves the scan line down 240 dp over 2.5 s and then jumps back to the top. It
-            // repeats until the overlay goes away.
+            // repeats until the scan ends.
             ObjectAnimator objectAnimator = ObjectAnimator.OfFloat(image, "Y", new float[]   
                             {0f, DpToPixels(240)});  
             objectAnimator.SetDuration(2500);  
@@ -215,6 +219,7 @@ namespace CYLAREX.Droid
             // Scan only completes on a decode or a cancel. Returning a null result here means it
             // was cancelled.
             var result = await scanner.Scan(Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity, options);
+            objectAnimator.Cancel();
 
             
             if (result != null)
@@ -271,13 +276,12 @@ namespace CYLAREX.Droid
             {
                 //match the resolution with with least then display screen height
                 if (System.Math.Abs(r1.Height - minDiff) < minAspectDiff)
+                {
                     minAspectDiff = System.Math.Abs(r1.Height - minDiff);
-
-                // result is updated on every match regardless of minAspectDiff, so the last
-                // matching resolution in the list is returned. It is null when nothing matches,
-                // which leaves the choice to the scanner.
-                result = r1; //return the resolution
+                    result = r1; //return the resolution
+                }
             }
+            // It is null when nothing matches, which leaves the choice to the scanner.
             return result;
         }
 
@@ -316,8 +320,7 @@ namespace CYLAREX.Droid
         }
 
         /// <summary>
-        /// Writes the bytes unchanged under the public Pictures folder. FileMode.OpenOrCreate does
-        /// not truncate, so a shorter image over an existing file leaves the old trailing bytes.
+        /// Writes the bytes unchanged under the public Pictures folder.
         /// </summary>
         public void SavePicture(string name, Stream data) 
         {
@@ -330,7 +333,7 @@ namespace CYLAREX.Droid
             {
                 string imagePathname = System.IO.Path.Combine(sdCardPath, name);
                 byte[] ImageData = new byte[data.Length]; // 建立緩存數組    
-                using (FileStream fs = new FileStream(imagePathname, FileMode.OpenOrCreate))
+                using (FileStream fs = new FileStream(imagePathname, FileMode.Create))
                 {
                     using (data)
                     {
@@ -401,18 +404,17 @@ namespace CYLAREX.Droid
                     // Mkdir creates only the last folder, not missing parents.
                     files.Mkdir();
                 }
-                using (FileStream fs = new FileStream(sdCardPath + name, FileMode.OpenOrCreate))
+                using (FileStream fs = new FileStream(sdCardPath + name, FileMode.Create))
                 {
                     fs.Write(ImageData, 0, m_nPageLen); 
                     fs.Close();
                 }
+                files = new Java.IO.File(files, name);
             }
 
             if(files != null)
             {
                 MediaScannerConnection.ScanFile(context, new[] { files.ToString() }, null, null);
-                // files points to the directory, not the written file, so this URI names the
-                // folder.
                 imageUri = Android.Net.Uri.FromFile(files);
             }
 

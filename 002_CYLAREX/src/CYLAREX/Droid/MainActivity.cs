@@ -164,6 +164,9 @@ namespace CYLAREX.Droid
                         case Android.Manifest.Permission.WriteExternalStorage:
                             tocuhString = tocuhString + "WriteExternalStorage";
                             break;
+                        case Android.Manifest.Permission.PostNotifications:
+                            tocuhString = tocuhString + "Notification";
+                            break;
                         default:
                             tocuhString = tocuhString + "Phone";
                             break;
@@ -171,7 +174,7 @@ namespace CYLAREX.Droid
                     WebViewRequestHandler.Instance.SendEvent(tocuhString, null);
                 }
             }
-            else
+            else if (permissions.Length > 0)
             {
                 string tocuhString = "permissionReject";
                 {
@@ -185,6 +188,9 @@ namespace CYLAREX.Droid
                             break;
                         case Android.Manifest.Permission.WriteExternalStorage:
                             tocuhString = tocuhString + "WriteExternalStorage";
+                            break;
+                        case Android.Manifest.Permission.PostNotifications:
+                            tocuhString = tocuhString + "Notification";
                             break;
                         default:
                             tocuhString = tocuhString + "Phone";
@@ -209,6 +215,7 @@ namespace CYLAREX.Droid
                     using (var memoryStream = new MemoryStream())
                     {
                         stream.CopyTo(memoryStream);
+                        stream.Dispose();
                         Stream stream2;
 
                         if (requestCode == PickImageId)
@@ -249,6 +256,7 @@ namespace CYLAREX.Droid
                     using (var memoryStream = new MemoryStream())
                     {
                         stream.CopyTo(memoryStream);
+                        stream.Dispose();
                         Stream stream2 = new MemoryStream(ImagePicker_Android.ResizeQRImage(memoryStream.ToArray(), 1000));
                         PickImageTaskCompletionSource.SetResult(stream2);
                     }
@@ -269,6 +277,7 @@ namespace CYLAREX.Droid
                     using (var memoryStream = new MemoryStream())
                     {
                         stream.CopyTo(memoryStream);
+                        stream.Dispose();
                         Stream stream2 = new MemoryStream(memoryStream.ToArray());
                         PickImageTaskCompletionSource.SetResult(stream2);
                     }
