@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CYLAREX.Tests
 {
-    public class Part001Tests : AppTest
+    public class RequestHandlerTests : AppTest
     {
         const string PublicKey = "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEA9HFmS4XReLA9z3WxhN72u3WO4a0wZxMZa1qwlRAHW/X++1sTmhZ0qHY2d1U+ozAB5befrWY2fbyHjX7ooiPDBj7KsM4pWkNHHY1q3C9IEU3zXtOGrQXWksBZlE6KdJPwg3w3f51/YHM4Ks9FOvFfY6iZ3Ma2S+wFK5cQ38L6SqTuZoHA5STHlursbN9fAZPs6cDbRbebADPe8Ys+tX71csihvCPj7rN9EfCGpxGQkOsIk2S7uzSWV3VMBoEn0N2rQVeF2QW2mqcOcaGC0U4fk9Ozr3EDCTYjDEoImVBBqL7f4xVeguNBZG14ytaAb/8Bm85qDfzRkU1tyQ1874QyKwIDAQAB";
         static readonly byte[] IV = Convert.FromBase64String("wLo4pxclFaJZNKEQRSrzbA==");
