@@ -18,9 +18,7 @@ using Xamarin.Forms.Platform.Android;
 using Firebase.Iid;
 using Firebase.Messaging;
 
-using System.Threading.Tasks;
 using Android.Gms.Common;
-using Android.App;
 using Android;
 using Android.Graphics;
 using Android.Database;

@@ -8,7 +8,6 @@ using Xam.Plugin.Abstractions.Events;
 using Xam.Plugin.Abstractions.Events.Inbound;
 using Xam.Plugin.Abstractions.Events.Outbound;
 using Android.Graphics;
-using Android.Webkit;
 using Android.Net.Http;
 
 namespace Xam.Plugin.Droid.Extras
