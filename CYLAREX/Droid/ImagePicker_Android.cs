@@ -113,7 +113,7 @@ namespace CYLAREX.Droid
             if (OH > OW)
             {
                 rH = Mmax;
-                rate = (float)OW / (float)OH;
+                rate = OW / OH;
                 // Truncation can give 0 for a very thin image, for example 1000x1 with max 800.
                 // CreateScaledBitmap rejects a zero size.
                 rW = (int)(rH * rate);
@@ -121,7 +121,7 @@ namespace CYLAREX.Droid
             else if (OW > OH)
             {
                 rW = Mmax;
-                rate = (float)OH / (float)OW;
+                rate = OH / OW;
                 rH = (int)(rW * rate);
             }
             else if (OH == OW)
@@ -268,10 +268,10 @@ namespace CYLAREX.Droid
             //calculate display aspect ratio
             var targetRatio = (double)displayOrientationHeight / displayOrientationWidth;
 
-            var minDiff = (int)displayOrientationHeight;
+            var minDiff = displayOrientationHeight;
             double minAspectDiff = Double.MaxValue;
 
-            var r = availableResolutions.Where(a => System.Math.Abs((double)(a.Width) / a.Height - targetRatio) < aspectTolerance);
+            var r = availableResolutions.Where(a => System.Math.Abs((double)a.Width / a.Height - targetRatio) < aspectTolerance);
             foreach (var r1 in r)
             {
                 //match the resolution with with least then display screen height
@@ -373,7 +373,7 @@ namespace CYLAREX.Droid
 
             // From API 29 on, the MediaStore path is taken and files stays null. imageUri then
             // keeps the content URI from Insert for sharing.
-            if((int)Build.VERSION.SdkInt >= 29)
+            if(Build.VERSION.SdkInt >= BuildVersionCodes.Q)
             {
                 ContentResolver resolver = context.ContentResolver;
                 ContentValues values = new ContentValues();
@@ -421,7 +421,7 @@ namespace CYLAREX.Droid
 
             if (isShare)
             {
-                if ((int)Build.VERSION.SdkInt >= 29)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
                 {
                     Intent it = new Intent();
                     it.SetAction(Intent.ActionSend);

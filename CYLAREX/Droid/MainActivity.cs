@@ -113,13 +113,13 @@ namespace CYLAREX.Droid
                 Manifest.Permission.PostNotifications
             };
 
-            if ((int)Android.OS.Build.VERSION.SdkInt < 33)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.Tiramisu)
             {
                 return;
             }
 
             // 判斷當前權限狀態
-            if ((int)this.CheckSelfPermission(Manifest.Permission.PostNotifications) != (int)Permission.Granted)
+            if (this.CheckSelfPermission(Manifest.Permission.PostNotifications) != Permission.Granted)
             {
                 base.RequestPermissions(perm, 0);
 

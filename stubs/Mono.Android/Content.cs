@@ -200,7 +200,7 @@ namespace Android.OS
         public override string ToString() => "{" + string.Join(", ", values.Select(p => p.Key + "=" + p.Value)) + "}";
     }
 
-    public enum BuildVersionCodes { Lollipop = 21, O = 26 }
+    public enum BuildVersionCodes { Lollipop = 21, O = 26, Q = 29, Tiramisu = 33 }
 
     public static class Build
     {
