@@ -418,8 +418,7 @@ namespace CYLAREX
                     _DeviceHelper.CloseApp();
                     break;
                 case "isDevelopmentMode":
-                    var b = false;
-                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", b));
+                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", false));
                     break;
                 case "scanBarcode":
                     await Application.Current.MainPage.Navigation.PushAsync(new ScannerPage(context.CallId));
@@ -656,13 +655,12 @@ namespace CYLAREX
                 case FingerprintAuthenticationResultStatus.NotAvailable:
                     resultStatus = "notAvailable"; break;
             }
-            var result1 = new FingerprintAuthResult
+            return new FingerprintAuthResult
             {
                 Authenticated = result.Authenticated,
                 Status = resultStatus,
                 ErrorMessage = result.ErrorMessage
             };
-            return result1;
         }
 
 

@@ -66,8 +66,7 @@ namespace CYLAREX.Droid
             {
                 foreach (var key in extras.KeySet())
                 {
-                    string value = extras.GetString(key);
-                    data[key] = value;
+                    data[key] = extras.GetString(key);
                 }
             }
             SendNotification(title, messageBody, data);

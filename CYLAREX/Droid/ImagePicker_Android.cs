@@ -146,9 +146,8 @@ namespace CYLAREX.Droid
         public BinaryBitmap GetBinaryBitmap(Stream img)
         {
             var bitmap = BitmapFactory.DecodeStream(img);
-            BinaryBitmap bmp  = new BinaryBitmap(new HybridBinarizer(new RGBLuminanceSource( 
+            return new BinaryBitmap(new HybridBinarizer(new RGBLuminanceSource( 
                          GetRgbBytes(bitmap), bitmap.Width, bitmap.Height)));
-            return bmp;
         }
 
         /// <summary>
@@ -341,8 +340,7 @@ namespace CYLAREX.Droid
                         // must report Length, be positioned at its start, and is disposed here.
                         data.Read(ImageData, 0, (int) data.Length);         
                     }
-                    int m_nPageLen = ImageData.Length;
-                    fs.Write(ImageData, 0, m_nPageLen);
+                    fs.Write(ImageData, 0, ImageData.Length);
                     fs.Close();
                 }
             }
@@ -363,12 +361,11 @@ namespace CYLAREX.Droid
 
             Android.Net.Uri imageUri = null;
             byte[] ImageData = new byte[data.Length]; // 建立緩存數組
-            int m_nPageLen = ImageData.Length;
             using (data)
             {
                 data.Read(ImageData, 0, (int)data.Length);
             }
-            var bitmap = BitmapFactory.DecodeByteArray(ImageData, 0, m_nPageLen);
+            var bitmap = BitmapFactory.DecodeByteArray(ImageData, 0, ImageData.Length);
             Context context = Xamarin.Forms.Forms.Context;
 
             // From API 29 on, the MediaStore path is taken and files stays null. imageUri then
@@ -406,7 +403,7 @@ namespace CYLAREX.Droid
                 }
                 using (FileStream fs = new FileStream(sdCardPath + name, FileMode.Create))
                 {
-                    fs.Write(ImageData, 0, m_nPageLen); 
+                    fs.Write(ImageData, 0, ImageData.Length); 
                     fs.Close();
                 }
                 files = new Java.IO.File(files, name);

@@ -214,27 +214,21 @@ namespace CYLAREX.Droid
                     {
                         stream.CopyTo(memoryStream);
                         stream.Dispose();
-                        Stream stream2;
-
                         if (requestCode == PickImageId)
                         {
-                            stream2= new MemoryStream(ImagePicker_Android.ResizeImage(memoryStream.ToArray(), 128, 128));
-                            PickImageTaskCompletionSource.SetResult(stream2);
+                            PickImageTaskCompletionSource.SetResult(new MemoryStream(ImagePicker_Android.ResizeImage(memoryStream.ToArray(), 128, 128)));
                         }
                         else if (requestCode == PickImageId_RESIZE)
                         {
-                            stream2 = new MemoryStream(ImagePicker_Android.ResizeQRImage(memoryStream.ToArray(), 1000));
-                            PickImageTaskCompletionSource.SetResult(stream2);
+                            PickImageTaskCompletionSource.SetResult(new MemoryStream(ImagePicker_Android.ResizeQRImage(memoryStream.ToArray(), 1000)));
                         }
                         else if (requestCode == PickImageId_QRCODE)
                         {
-                            stream2 = new MemoryStream(ImagePicker_Android.ResizeQRImage(memoryStream.ToArray(), 500));
-                            PickImageTaskCompletionSource.SetResult(stream2);
+                            PickImageTaskCompletionSource.SetResult(new MemoryStream(ImagePicker_Android.ResizeQRImage(memoryStream.ToArray(), 500)));
                         }
                         else
                         {
-                            stream2 = new MemoryStream(ImagePicker_Android.ResizeQRImage(memoryStream.ToArray(), 600));
-                            PickImageTaskCompletionSource.SetResult(stream2);
+                            PickImageTaskCompletionSource.SetResult(new MemoryStream(ImagePicker_Android.ResizeQRImage(memoryStream.ToArray(), 600)));
                         }
                     }
                 }
@@ -255,8 +249,7 @@ namespace CYLAREX.Droid
                     {
                         stream.CopyTo(memoryStream);
                         stream.Dispose();
-                        Stream stream2 = new MemoryStream(ImagePicker_Android.ResizeQRImage(memoryStream.ToArray(), 1000));
-                        PickImageTaskCompletionSource.SetResult(stream2);
+                        PickImageTaskCompletionSource.SetResult(new MemoryStream(ImagePicker_Android.ResizeQRImage(memoryStream.ToArray(), 1000)));
                     }
                 }
                 else
@@ -276,8 +269,7 @@ namespace CYLAREX.Droid
                     {
                         stream.CopyTo(memoryStream);
                         stream.Dispose();
-                        Stream stream2 = new MemoryStream(memoryStream.ToArray());
-                        PickImageTaskCompletionSource.SetResult(stream2);
+                        PickImageTaskCompletionSource.SetResult(new MemoryStream(memoryStream.ToArray()));
                     }
                 }
                 else

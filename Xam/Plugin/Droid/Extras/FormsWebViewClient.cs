@@ -31,9 +31,8 @@ namespace Xam.Plugin.Droid.Extras
 
         public override bool ShouldOverrideUrlLoading(WebView view, string url)
         {
-            bool didIntercept = ((NavigationRequestedDelegate)Element.InvokeEvent(WebViewEventType.InterceptUrlLoad,
+            return ((NavigationRequestedDelegate)Element.InvokeEvent(WebViewEventType.InterceptUrlLoad,
                 new NavigationRequestedDelegate(Element, url))).Cancel;
-            return didIntercept;
         }
 
         public override void OnReceivedSslError(WebView view, SslErrorHandler handler, SslError error)
