@@ -196,16 +196,16 @@ namespace CYLAREX
                     Application.Current.MainPage.DisplayAlert(args[0].ToString(), args[1].ToString(), args[2].ToString());
                     break;
                 case "pickImage":
-                    var getImage = await _ImagePicker.GetImageStreamAsync(args[0].ToString());
-                    if (getImage != null)
+                    var imageStream = await _ImagePicker.GetImageStreamAsync(args[0].ToString());
+                    if (imageStream != null)
                     {
 
                         using (MemoryStream ms = new MemoryStream())
                         {
-                            getImage.CopyTo(ms);
-                            getImage.Dispose();
-                            var s1 = String.Format("data:image/png;base64,{0}", Convert.ToBase64String(ms.ToArray()));
-                            _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", s1));
+                            imageStream.CopyTo(ms);
+                            imageStream.Dispose();
+                            var dataUrl = String.Format("data:image/png;base64,{0}", Convert.ToBase64String(ms.ToArray()));
+                            _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", dataUrl));
                         }
                     }
                     else
@@ -227,8 +227,8 @@ namespace CYLAREX
                     _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", _BrightnessManager.GetBrightness()));
                     break;
                 case "sendLineMessage":
-                    var isSuccess1 = _LineHelper.SendMessage(args[0].ToString());
-                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse(isSuccess1 ? "success" : "error"));
+                    var isLineSendSuccess = _LineHelper.SendMessage(args[0].ToString());
+                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse(isLineSendSuccess ? "success" : "error"));
                     break;
                 case "sendMessage":
                     var isSendSuccess = _DeviceHelper.SendMessage(args[0].ToString());
@@ -269,64 +269,64 @@ namespace CYLAREX
                     }
                     break;
                 case "isRooted":
-                    bool b1 = false;
+                    bool isRooted = false;
                     if (Device.RuntimePlatform == Device.Android)
                     {
-                        b1 = _RootChecker.IsRooted();
+                        isRooted = _RootChecker.IsRooted();
                     }
                     else if (Device.RuntimePlatform == Device.iOS)
                     {
-                        b1 = _DeviceHelper.CheckIOSRooted();
+                        isRooted = _DeviceHelper.CheckIOSRooted();
                     }
-                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", b1));
+                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", isRooted));
                     break;
                 case "isAppSignatureValid":
-                    bool b6 = true;
+                    bool isAppSignatureValid = true;
                     if (Device.RuntimePlatform == Device.Android)
                     {
-                        b6 = _ISecurityHelper.IsAppSignatureValid();
+                        isAppSignatureValid = _ISecurityHelper.IsAppSignatureValid();
                     }
-                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", b6));
+                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", isAppSignatureValid));
                     break;
                 case "isRunOnEmulator":
-                    bool b3 = false;
+                    bool isRunOnEmulator = false;
                     if (Device.RuntimePlatform == Device.Android)
                     {
-                        b3 = _ISecurityHelper.IsRunOnEmulator();
+                        isRunOnEmulator = _ISecurityHelper.IsRunOnEmulator();
                     }
-                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", b3));
+                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", isRunOnEmulator));
                     break;
                 case "isUSBdebugging":
-                    bool b4 = false;
+                    bool isUSBdebugging = false;
                     if (Device.RuntimePlatform == Device.Android)
                     {
-                        b4 = _ISecurityHelper.IsUSBdebugging();
+                        isUSBdebugging = _ISecurityHelper.IsUSBdebugging();
                     }
-                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", b4));
+                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", isUSBdebugging));
                     break;
                 case "getDeviceId":
                     var deviceId = _DeviceHelper.GetDeviceId();
                     _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", deviceId));
                     break;
                 case "getPermission":
-                    bool b5 = false;
+                    bool isGranted = false;
                     if (Device.RuntimePlatform == Device.Android)
                     {
-                        b5 = _DeviceHelper.GetPermission(args[0].ToString());
+                        isGranted = _DeviceHelper.GetPermission(args[0].ToString());
                     }
-                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", b5));
+                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", isGranted));
                     break;
                 case "checkPermission":
-                    bool b2 = false;
+                    bool hasPermission = false;
                     if (Device.RuntimePlatform == Device.Android)
                     {
-                        b2 = _DeviceHelper.CheckPermission(args[0].ToString());
+                        hasPermission = _DeviceHelper.CheckPermission(args[0].ToString());
                     }else
                     {
-                        b2 = true;
+                        hasPermission = true;
                     }
 
-                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", b2));
+                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", hasPermission));
                     break;
                 case "getDeviceSerial":
                     string deviceSerial = "";
@@ -439,16 +439,16 @@ namespace CYLAREX
                     }
                     break;
                 case "takePicture":
-                    var getImageCamera = await _ImagePicker.GetImageWithCamera(args[0].ToString());
-                    if (getImageCamera != null)
+                    var cameraImageStream = await _ImagePicker.GetImageWithCamera(args[0].ToString());
+                    if (cameraImageStream != null)
                     {
 
                         using (MemoryStream ms = new MemoryStream())
                         {
-                            getImageCamera.CopyTo(ms);
-                            getImageCamera.Dispose();
-                            var s1 = String.Format("data:image/png;base64,{0}", Convert.ToBase64String(ms.ToArray()));
-                            _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", s1));
+                            cameraImageStream.CopyTo(ms);
+                            cameraImageStream.Dispose();
+                            var dataUrl = String.Format("data:image/png;base64,{0}", Convert.ToBase64String(ms.ToArray()));
+                            _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", dataUrl));
                         }
                     }
                     else
@@ -457,10 +457,10 @@ namespace CYLAREX
                     }
                     break;
                 case "resizeImage":
-                    var im = Convert.FromBase64String(args[0].ToString());
-                    var getRe = _ImagePicker.ResizeCustomImage(im, int.Parse(args[1].ToString()), int.Parse(args[2].ToString()));
-                    var returnRe = String.Format("data:image/png;base64,{0}", Convert.ToBase64String(getRe));
-                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", returnRe));
+                    var imageData = Convert.FromBase64String(args[0].ToString());
+                    var resizedImage = _ImagePicker.ResizeCustomImage(imageData, int.Parse(args[1].ToString()), int.Parse(args[2].ToString()));
+                    var resizedDataUrl = String.Format("data:image/png;base64,{0}", Convert.ToBase64String(resizedImage));
+                    _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", resizedDataUrl));
                     break;
                 case "setSecureStorage":
                     try
@@ -495,15 +495,15 @@ namespace CYLAREX
                 case "GetAuthority_Android":
                     if (Device.RuntimePlatform == Device.Android)
                     {
-                        var bb = await _IHealthHelper.GetAuthority();
-                        if (bb)
+                        var hasAuthority = await _IHealthHelper.GetAuthority();
+                        if (hasAuthority)
                         {
-                            bool bc = await _IHealthHelper.GetAuthority();
-                            _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", bc));
+                            bool recheckedAuthority = await _IHealthHelper.GetAuthority();
+                            _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", recheckedAuthority));
                             break;
                         }
 
-                        _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", bb));
+                        _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", hasAuthority));
                     }
                     break;
                 case "getHealthHelper_Android":
@@ -517,8 +517,8 @@ namespace CYLAREX
                 case "GetAuthority_IOS":
                     if (Device.RuntimePlatform == Device.iOS)
                     {
-                        var bd = await _IHealthHelper.GetAuthority();
-                        _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", bd));
+                        var isAuthorized = await _IHealthHelper.GetAuthority();
+                        _WebView.SendResponse(context.CallId, new JavaScriptCallResponse("success", isAuthorized));
                     }
                     break;
                 case "getHealthHelper_IOS":

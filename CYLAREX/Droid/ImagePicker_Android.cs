@@ -31,7 +31,7 @@ namespace CYLAREX.Droid
     /// </summary>
     public class ImagePicker_Android : IImagePicker
     {
-        private static TaskCompletionSource<Stream> cameraImagePath;
+        private static TaskCompletionSource<Stream> cameraImageCompletionSource;
 
         public const int RequestCamera = 1355;
         private string currentPhotoPath;
@@ -86,10 +86,10 @@ namespace CYLAREX.Droid
         public static byte[] ResizeImage(byte[] imageData, float width, float height)  
         {  
             var bitmap = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length);
-            var scaleWidth = Bitmap.CreateScaledBitmap(bitmap, (int)width, (int)height, false);
+            var scaledBitmap = Bitmap.CreateScaledBitmap(bitmap, (int)width, (int)height, false);
             using (MemoryStream ms = new MemoryStream())
             {
-                scaleWidth.Compress(Bitmap.CompressFormat.Png, 100, ms);
+                scaledBitmap.Compress(Bitmap.CompressFormat.Png, 100, ms);
                 return ms.ToArray();
             }
         }
@@ -101,7 +101,7 @@ namespace CYLAREX.Droid
         {
             var bitmap = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length);
 
-            int Mmax = (int)max;
+            int maxSide = (int)max;
             float OW = bitmap.Width;
             float OH = bitmap.Height;
             // The -1 values are only starting values. Exactly one branch below always runs, so
@@ -112,7 +112,7 @@ namespace CYLAREX.Droid
 
             if (OH > OW)
             {
-                rH = Mmax;
+                rH = maxSide;
                 rate = OW / OH;
                 // Truncation can give 0 for a very thin image, for example 1000x1 with max 800.
                 // CreateScaledBitmap rejects a zero size.
@@ -120,14 +120,14 @@ namespace CYLAREX.Droid
             }
             else if (OW > OH)
             {
-                rW = Mmax;
+                rW = maxSide;
                 rate = OH / OW;
                 rH = (int)(rW * rate);
             }
             else if (OH == OW)
             {
-                rH = Mmax;
-                rW = Mmax;
+                rH = maxSide;
+                rW = maxSide;
             }
             var resizeQRImage = Bitmap.CreateScaledBitmap(bitmap, rW, rH, false);
             using (MemoryStream ms = new MemoryStream())
@@ -267,17 +267,16 @@ namespace CYLAREX.Droid
             //calculate display aspect ratio
             var targetRatio = (double)displayOrientationHeight / displayOrientationWidth;
 
-            var minDiff = displayOrientationHeight;
-            double minAspectDiff = Double.MaxValue;
+            double minHeightDiff = Double.MaxValue;
 
-            var r = availableResolutions.Where(a => System.Math.Abs((double)a.Width / a.Height - targetRatio) < aspectTolerance);
-            foreach (var r1 in r)
+            var matchingResolutions = availableResolutions.Where(a => System.Math.Abs((double)a.Width / a.Height - targetRatio) < aspectTolerance);
+            foreach (var resolution in matchingResolutions)
             {
                 //match the resolution with with least then display screen height
-                if (System.Math.Abs(r1.Height - minDiff) < minAspectDiff)
+                if (System.Math.Abs(resolution.Height - displayOrientationHeight) < minHeightDiff)
                 {
-                    minAspectDiff = System.Math.Abs(r1.Height - minDiff);
-                    result = r1; //return the resolution
+                    minHeightDiff = System.Math.Abs(resolution.Height - displayOrientationHeight);
+                    result = resolution; //return the resolution
                 }
             }
             // It is null when nothing matches, which leaves the choice to the scanner.
@@ -508,10 +507,10 @@ namespace CYLAREX.Droid
         public byte[] ResizeCustomImage(byte[] imageData, float width, float height)
         {
             var bitmap = BitmapFactory.DecodeByteArray(imageData, 0, imageData.Length);
-            var scaleWidth = Bitmap.CreateScaledBitmap(bitmap, (int)width, (int)height, false);
+            var scaledBitmap = Bitmap.CreateScaledBitmap(bitmap, (int)width, (int)height, false);
             using (MemoryStream ms = new MemoryStream())
             {
-                scaleWidth.Compress(Bitmap.CompressFormat.Png, 100, ms);
+                scaledBitmap.Compress(Bitmap.CompressFormat.Png, 100, ms);
                 return ms.ToArray();
             }
         }

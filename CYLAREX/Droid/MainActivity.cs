@@ -149,52 +149,52 @@ namespace CYLAREX.Droid
 
             if (grantResults.Length == 1 && grantResults[0] == Permission.Granted)
             {
-                string tocuhString = "permissionAllow";
+                string eventName = "permissionAllow";
                 {
                     switch (permissions[0])
                     {
                         case Android.Manifest.Permission.ReadPhoneState:
-                            tocuhString = tocuhString + "Phone";
+                            eventName = eventName + "Phone";
                             break;
                         case Android.Manifest.Permission.Camera:
-                            tocuhString = tocuhString + "Camera";
+                            eventName = eventName + "Camera";
                             break;
                         case Android.Manifest.Permission.WriteExternalStorage:
-                            tocuhString = tocuhString + "WriteExternalStorage";
+                            eventName = eventName + "WriteExternalStorage";
                             break;
                         case Android.Manifest.Permission.PostNotifications:
-                            tocuhString = tocuhString + "Notification";
+                            eventName = eventName + "Notification";
                             break;
                         default:
-                            tocuhString = tocuhString + "Phone";
+                            eventName = eventName + "Phone";
                             break;
                     }
-                    WebViewRequestHandler.Instance.SendEvent(tocuhString, null);
+                    WebViewRequestHandler.Instance.SendEvent(eventName, null);
                 }
             }
             else if (permissions.Length > 0)
             {
-                string tocuhString = "permissionReject";
+                string eventName = "permissionReject";
                 {
                     switch (permissions[0])
                     {
                         case Android.Manifest.Permission.ReadPhoneState:
-                            tocuhString = tocuhString + "Phone";
+                            eventName = eventName + "Phone";
                             break;
                         case Android.Manifest.Permission.Camera:
-                            tocuhString = tocuhString + "Camera";
+                            eventName = eventName + "Camera";
                             break;
                         case Android.Manifest.Permission.WriteExternalStorage:
-                            tocuhString = tocuhString + "WriteExternalStorage";
+                            eventName = eventName + "WriteExternalStorage";
                             break;
                         case Android.Manifest.Permission.PostNotifications:
-                            tocuhString = tocuhString + "Notification";
+                            eventName = eventName + "Notification";
                             break;
                         default:
-                            tocuhString = tocuhString + "Phone";
+                            eventName = eventName + "Phone";
                             break;
                     }
-                    WebViewRequestHandler.Instance.SendEvent(tocuhString, null);
+                    WebViewRequestHandler.Instance.SendEvent(eventName, null);
                 }
             }
         }

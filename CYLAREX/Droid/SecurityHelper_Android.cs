@@ -66,11 +66,11 @@ namespace CYLAREX.Droid
 
             try
             {
-                var fingerProduct = Build.Fingerprint;
+                var fingerprint = Build.Fingerprint;
 
                 // Substring matches on the build fingerprint. "generic" also matches inside longer
                 // names.
-                isEmu = ( fingerProduct.Contains("vsemu") || fingerProduct.Contains("vbox") || fingerProduct.Contains("generic"));
+                isEmu = ( fingerprint.Contains("vsemu") || fingerprint.Contains("vbox") || fingerprint.Contains("generic"));
                 // && binds tighter than ||, so only the Brand and Device tests are paired
                 // together. Each other test is enough on its own.
                 isGen = (Build.Brand.StartsWith("generic", System.StringComparison.InvariantCulture) &&
